@@ -36,6 +36,7 @@ namespace Plugins.Socket
 
             //reset
             ClearCache();
+            StartServer();
         }
 
         public static Dictionary<string, string> _mapProcessNames = new Dictionary<string, string>()
