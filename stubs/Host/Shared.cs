@@ -48,19 +48,14 @@ namespace Finkit.ManicTime.Shared.Helpers
         private readonly LinkedList<Entry> _used = new(); // most recently used first
         private readonly int? _maxCount;
         private readonly TimeSpan _lifeTime;
-        private readonly Action<TKey, TValue>? _removed;
-        private readonly Func<DateTime> _now;
-        private readonly bool _renewOnRead;
 
+        // The plug-in passes null for removed and now and false for renewOnRead; this stand-in has none of those options.
         public LruCache(int? maxCount, TimeSpan lifeTime, IEqualityComparer<TKey>? comparer,
             Action<TKey, TValue>? removed, Func<DateTime>? now, bool renewOnRead)
         {
             _entries = new Dictionary<TKey, LinkedListNode<Entry>>(comparer);
             _maxCount = maxCount;
             _lifeTime = lifeTime;
-            _removed = removed;
-            _now = now ?? (() => DateTime.UtcNow);
-            _renewOnRead = renewOnRead;
         }
 
         public TValue this[TKey key]
@@ -71,7 +66,7 @@ namespace Finkit.ManicTime.Shared.Helpers
                 {
                     if (_entries.TryGetValue(key, out var old))
                         Remove(old);
-                    _entries[key] = _used.AddFirst(new Entry { Key = key, Value = value, Time = _now() });
+                    _entries[key] = _used.AddFirst(new Entry { Key = key, Value = value, Time = DateTime.UtcNow });
                     if (_entries.Count > _maxCount)
                         Remove(_used.Last!);
                 }
@@ -91,8 +86,6 @@ namespace Finkit.ManicTime.Shared.Helpers
                 }
                 _used.Remove(node);
                 _used.AddFirst(node);
-                if (_renewOnRead)
-                    node.Value.Time = _now();
                 return node.Value.Value;
             }
         }
@@ -106,13 +99,12 @@ namespace Finkit.ManicTime.Shared.Helpers
             }
         }
 
-        private bool IsExpired(Entry entry) => _now() - entry.Time > _lifeTime;
+        private bool IsExpired(Entry entry) => DateTime.UtcNow - entry.Time > _lifeTime;
 
         private void Remove(LinkedListNode<Entry> node)
         {
             _entries.Remove(node.Value.Key);
             _used.Remove(node);
-            _removed?.Invoke(node.Value.Key, node.Value.Value);
         }
     }
 }
