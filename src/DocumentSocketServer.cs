@@ -150,16 +150,16 @@ namespace Plugins.Socket
         private static BrowserMessage GetDocumentBrowserMessage(string processName, int? processId)
         {
 
-            if (DocumentCacheById.GetValueOrDefault(processId) is BrowserMessage browserMessage1)
+            if (DocumentCacheById.GetValueOrDefault(processId) is BrowserMessage messageById)
             {
-                return browserMessage1;
+                return messageById;
             }
 
             var exeName = _mapProcessNames.GetValueOrDefault(processName.ToLower())?.ToLower() ?? processName.ToLower();
 
-            if (DocumentCacheByProcessName.GetValueOrDefault(exeName) is BrowserMessage browserMessage3)
+            if (DocumentCacheByProcessName.GetValueOrDefault(exeName) is BrowserMessage messageByName)
             {
-                return browserMessage3;
+                return messageByName;
             }
 
             return null;
