@@ -31,8 +31,8 @@ namespace Plugins.Socket
             timer.Elapsed += Timer_Elapsed ;
             timer.Start();
 
-            DocumentCacheByProcessName = new LruCache<string, BrowserMessage>((int?)null, webBrowserLifeTime, null, null, null, false);
-            DocumentCacheById = new LruCache<int?, BrowserMessage>((int?)null, webBrowserLifeTime, null, null, null, false);
+            DocumentCacheByProcessName = new LruCache<string, BrowserMessage>(null, webBrowserLifeTime, null, null, null, false);
+            DocumentCacheById = new LruCache<int?, BrowserMessage>(null, webBrowserLifeTime, null, null, null, false);
 
             //reset
             ClearCache();
