@@ -83,7 +83,7 @@ namespace Plugins.Socket
             }
 
             var type = document.DocumentType;
-            var name =  document.DocumentName ?? SetDocument(document.Document, type);
+            var name =  document.DocumentName ?? GetDocumentName(document.Document, type);
             if(name == null)
             {
                 return null;
@@ -92,7 +92,7 @@ namespace Plugins.Socket
             var groupName = document.DocumentGroup;
             if (groupName == null)
             {
-                groupName = SetDocumentGroup(name, type);
+                groupName = GetDocumentGroup(name, type);
             }
 
             return new DocumentInfo()
@@ -110,7 +110,7 @@ namespace Plugins.Socket
             document.Document = document.Url;
             return CreateDocumentInfo(document);
         }
-        private static string SetDocument(string name, string type)
+        private static string GetDocumentName(string name, string type)
         {
             if(type == "Page")
             {
@@ -126,7 +126,7 @@ namespace Plugins.Socket
             return name;
         }
 
-        private static string SetDocumentGroup(string name, string type)
+        private static string GetDocumentGroup(string name, string type)
         {
             if (type == "Page")
             {
